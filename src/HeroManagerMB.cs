@@ -51,6 +51,9 @@ namespace LegacyOfSinRefactor {
                 return false;
             }
 
+            // The target slot holds the hero from the moment its move starts.
+            slot.Link(heroUnit.SelfHero);
+
             // After a successful start the old slot is released; CurrentSlot is not updated here
             // and points at the old slot until SetCurrentSlotToTarget runs.
             if (heroUnit.CurrentSlot) {

@@ -76,8 +76,8 @@ namespace LegacyOfSinRefactor
         void NotifySelected() =>
             _onSelected?.Invoke();
 
-        void NotifySelectedAgain()
-        {}
+        void NotifySelectedAgain() =>
+            _onSelectedAgain?.Invoke();
 
         void NotifyDeselected() =>
             _onDeselected?.Invoke();
