@@ -176,8 +176,10 @@ namespace UnityEngine {
         public static void Frame(float deltaTime) {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            for (var pending = Behaviours().Where(x => !x.started).ToList(); pending.Count > 0; pending = Behaviours().Where(x => !x.started).ToList())
-                foreach (var behaviour in pending.Where(x => !x.started)) {
+            // Starts run until none is pending, so objects made in a Start get theirs this frame.
+            List<MonoBehaviour> pending;
+            while ((pending = Behaviours().Where(x => !x.started).ToList()).Count > 0)
+                foreach (var behaviour in pending) {
                     behaviour.started = true;
                     behaviour.Call("Start");
                 }
