@@ -72,6 +72,8 @@ namespace LegacyOfSinRefactor
             _renderer.color = _initialColor;
             SetActive(true);
 
+            // Kills a running fade-out first, so its completion cannot hide the marker again.
+            _renderer.material.DOKill();
             // The fade starts from alpha 0, overriding the max alpha that SetActive just set.
             FadeIn();
             StartScalingTween();
@@ -135,6 +137,9 @@ namespace LegacyOfSinRefactor
         {
             // Example: initial scale (1,1,1) with multiplier 1.2 pulses between 1 and 1.2.
             Vector3  endScale = _initialScale * _visibleScaleMultiplier.Value;
+            // Replaces any pulse still running and starts again from the initial scale.
+            _transform.DOKill();
+            _transform.localScale = _initialScale;
 
             return _transform
                 .DOScale(endScale, _scaleTweenDuration.Value)

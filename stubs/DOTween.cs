@@ -88,5 +88,7 @@ namespace DG.Tweening {
             new(target, () => new Vector3(target.color.a, 0), x => target.color.a = x.x, new Vector3(endValue, 0), duration);
 
         public static int DOKill(this Transform target) => Tween.Kill(target);
+
+        public static int DOKill(this Material target) => Tween.Kill(target);
     }
 }

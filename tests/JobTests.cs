@@ -173,6 +173,12 @@ public class JobTests {
         Run("wait 0.3");
         Assert.False(_demo.Markers[2].IsVisible);
         Assert.False(sprite.gameObject.activeSelf);
+        // Hidden mid-pulse, then shown: a full pulse later the scale is back at its base.
+        Run($"select {AtA}", "wait 1");
+        Assert.Equal(1, _demo.Markers[2].transform.localScale.x, 2);
+        // Shown again while fading out: the stale fade-out must not hide it.
+        Run("deselect", "wait 0.1", $"select {AtA}", "wait 0.3");
+        Assert.True(_demo.Markers[2].IsVisible);
     }
 
     [Fact]
