@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using niscolas.UnityUtils.Core;
 using UnityEngine;
 using UnityEngine.Events;
@@ -16,6 +17,8 @@ namespace LegacyOfSinRefactor {
         [SerializeField]
         private UnityEvent<GameObject> _onAnyHeroUnitReachedSlot_GameObject;
 
+        private readonly List<Action> _unhookHeroUnits = new List<Action>();
+
         /// <summary>
         /// Heroes created while this manager is disabled are never hooked up.
         /// </summary>
@@ -27,6 +30,10 @@ namespace LegacyOfSinRefactor {
             HeroMB.Created -= OnHeroCreated;
         }
 
+        private void OnDestroy() {
+            _unhookHeroUnits.ForEach(unhook => unhook());
+        }
+
         private void OnHeroCreated(HeroMB hero) {
             var heroUnit = hero.GetComponentInChildren<HeroUnitMB>();
 
@@ -34,11 +41,13 @@ namespace LegacyOfSinRefactor {
                 return;
             }
 
-            // The lambda can't be unsubscribed, so the hero keeps calling this manager even after
-            // it is disabled.
-            heroUnit.ReachedSlot += _ => {
+            // Kept while this manager is disabled, as Created does not fire again for the hero;
+            // released when it is destroyed.
+            Action<HeroSlotMB> onReachedSlot = _ => {
                 NotifyAnyHeroUnitReachedSlot(heroUnit);
             };
+            heroUnit.ReachedSlot += onReachedSlot;
+            _unhookHeroUnits.Add(() => heroUnit.ReachedSlot -= onReachedSlot);
         }
 
         private void NotifyAnyHeroUnitReachedSlot(HeroUnitMB heroUnit) {
