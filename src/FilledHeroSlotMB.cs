@@ -7,9 +7,9 @@ namespace LegacyOfSinRefactor
     public class FilledHeroSlotMB : CachedMB
     {
         [SerializeField]
-        HeroSlotMB    _selfSlot;
+        HeroSlotMB _selfSlot;
         [SerializeField]
-        HeroMB        _heroPrefab;
+        HeroMB _heroPrefab;
         [SerializeField]
         GameObjectValueList _spawnPointRuntimeSet;
 

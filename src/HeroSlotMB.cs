@@ -17,7 +17,7 @@ namespace LegacyOfSinRefactor
             private set;
         }
 
-        public bool    IsLocked { get; private set; }
+        public bool IsLocked { get; private set; }
 
         [Header("[Events]")]
         [SerializeField]

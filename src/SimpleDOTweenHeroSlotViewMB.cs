@@ -12,15 +12,15 @@ namespace LegacyOfSinRefactor
     public class SimpleDOTweenHeroSlotViewMB : CachedMB
     {
         [SerializeField]
-        HeroSlotMB    _selfSlot;
+        HeroSlotMB _selfSlot;
         [SerializeField]
-        SpriteRenderer    _renderer;
+        SpriteRenderer _renderer;
 
         [Header("Scale Tween")]
         [SerializeField]
         FloatReference _scaleTweenDuration;
         [SerializeField]
-        Ease   _scaleTweenEase;
+        Ease _scaleTweenEase;
         [SerializeField]
         FloatReference _visibleScaleMultiplier;
 
@@ -28,7 +28,7 @@ namespace LegacyOfSinRefactor
         [SerializeField]
         FloatReference _fadeInDuration;
         [SerializeField]
-        Ease    _fadeInEase;
+        Ease _fadeInEase;
 
         [SerializeField]
         FloatReference _maxAlpha = new FloatReference(1);
@@ -37,13 +37,13 @@ namespace LegacyOfSinRefactor
         [SerializeField]
         FloatReference _fadeOutDuration;
         [SerializeField]
-        Ease    _fadeOutEase;
+        Ease _fadeOutEase;
 
-        Vector3      _initialScale;
+        Vector3 _initialScale;
 
-        public bool        IsVisible { get; private set; }
+        public bool IsVisible { get; private set; }
 
-        Color        _initialColor;
+        Color _initialColor;
 
         protected override void Awake()
         {
@@ -136,7 +136,7 @@ namespace LegacyOfSinRefactor
         Tween StartScalingTween()
         {
             // Example: initial scale (1,1,1) with multiplier 1.2 pulses between 1 and 1.2.
-            Vector3  endScale = _initialScale * _visibleScaleMultiplier.Value;
+            Vector3 endScale = _initialScale * _visibleScaleMultiplier.Value;
             // Replaces any pulse still running and starts again from the initial scale.
             _transform.DOKill();
             _transform.localScale = _initialScale;
