@@ -103,10 +103,9 @@ namespace LegacyOfSinRefactor
             _renderer.gameObject.SetActive(value);
             IsVisible = value;
 
-            float selfAlpha = GetAlphaFromBool(value);
             // Snaps material alpha to 0 or max alpha so state matches IsVisible even without a
             // tween.
-            _renderer.material.color = _renderer.material.color.WithAlpha((float)selfAlpha);
+            _renderer.material.color = _renderer.material.color.WithAlpha(GetAlphaFromBool(value));
 
             if(!value) {
                 // Stops the endless scale pulse, which would otherwise keep running on the
