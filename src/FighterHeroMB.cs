@@ -20,10 +20,10 @@ namespace LegacyOfSinRefactor {
         private StringReference[] _fightingAnimParams;
         [SerializeField]
         private StringReference[] _fightingAnimStates;
-        [Header("[Debug]")]
+        [Header(HeaderTitles.Debug)]
         [SerializeField]
         private BoolReference _isFighting;
-        [Header("[Events]")]
+        [Header(HeaderTitles.Events)]
         [SerializeField]
         private UnityEvent _onFightStarted;
         [SerializeField]

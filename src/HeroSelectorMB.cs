@@ -6,7 +6,7 @@ namespace LegacyOfSinRefactor {
     /// Tracks a single selected hero and the one before it.
     /// </summary>
     public class HeroSelectorMB : CachedMB {
-        [field: Header("[Debug]")]
+        [field: Header(HeaderTitles.Debug)]
         [field: SerializeField]
         public SelectableHeroMB SelectedHero { get; private set; }
         [field: SerializeField]

@@ -10,7 +10,7 @@ namespace LegacyOfSinRefactor
         [field: SerializeField]
         public Transform TargetPoint { get; private set; }
 
-        [field: Header("[Debug]")]
+        [field: Header(HeaderTitles.Debug)]
         [field: SerializeField]
         public HeroMB Hero {
             get;
@@ -19,7 +19,7 @@ namespace LegacyOfSinRefactor
 
         public bool IsLocked { get; private set; }
 
-        [Header("[Events]")]
+        [Header(HeaderTitles.Events)]
         [SerializeField]
         UnityEvent<HeroMB> _onHeroLinked;
         [SerializeField]

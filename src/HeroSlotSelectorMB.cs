@@ -10,7 +10,7 @@ namespace LegacyOfSinRefactor {
     public class HeroSlotSelectorMB : CachedMB {
         public event Action<HeroSlotMB> HeroSlotSelected;
 
-        [field: Header("[Debug]")]
+        [field: Header(HeaderTitles.Debug)]
         [field: SerializeField]
         public HeroSlotMB SelectedHeroSlot { get; private set; }
 

@@ -26,13 +26,13 @@ namespace LegacyOfSinRefactor {
         private BoolReference[] _movementBlocks;
         [field: SerializeField]
         public HeroMB SelfHero { get; private set; }
-        [field: Header("[Debug]")]
+        [field: Header(HeaderTitles.Debug)]
         [field: SerializeField]
         public HeroSlotMB CurrentSlot { get; private set; }
         [field: SerializeField]
         public HeroSlotMB TargetSlot { get; private set; }
         public bool IsGoingToSlot { get; private set; }
-        [Header("[Events]")]
+        [Header(HeaderTitles.Events)]
         [SerializeField]
         private UnityEvent<HeroSlotMB> _onStartedMovementToSlot;
         [SerializeField]

@@ -11,7 +11,7 @@ namespace LegacyOfSinRefactor {
     public class HeroUnitManagerMB : CachedMB {
         public event Action<HeroUnitMB> AnyHeroUnitReachedSlot;
 
-        [Header("[Events]")]
+        [Header(HeaderTitles.Events)]
         [SerializeField]
         private UnityEvent<HeroUnitMB> _onAnyHeroUnitReachedSlot;
         [SerializeField]

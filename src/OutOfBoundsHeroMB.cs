@@ -10,7 +10,7 @@ namespace LegacyOfSinRefactor {
     public class OutOfBoundsHeroMB : CachedMB {
         public event Action PositionOutOfBounds;
 
-        [Header("[Events]")]
+        [Header(HeaderTitles.Events)]
         [SerializeField]
         private UnityEvent _onPositionOutOfBounds;
 

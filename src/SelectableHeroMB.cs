@@ -22,7 +22,7 @@ namespace LegacyOfSinRefactor
         [SerializeField]
         BoolReference[] _selectionBlocks;
 
-        [Header("[Events]")]
+        [Header(HeaderTitles.Events)]
         [SerializeField]
         UnityEvent _onSelected;
         [SerializeField]
