@@ -8,12 +8,12 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Each test runs the scene the start builds, through the commands it takes.</summary>
-public class JobTests {
+public class SceneTests {
     const string AtA = "220 300", AtB = "400 300", AtC = "580 300";
     readonly StringWriter _log = new();
     readonly Demo _demo;
 
-    public JobTests() => _demo = new Demo(_log);
+    public SceneTests() => _demo = new Demo(_log);
 
     string Run(params string[] commands) {
         var start = _log.GetStringBuilder().Length;
@@ -27,7 +27,7 @@ public class JobTests {
     static int Count(string text, string line) => Regex.Matches(text, Regex.Escape(line)).Count;
 
     [Fact]
-    public void Job01_SpawnsAHeroIntoEachFilledSlot() {
+    public void SpawnsAHeroIntoEachFilledSlot() {
         Run("wait 0.5");
         Assert.Same(Hero(1), Slot('A').Hero);
         Assert.Same(Hero(2), Slot('B').Hero);
@@ -39,7 +39,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job02_AnnouncesHeroesAndAnyArrival() {
+    public void AnnouncesHeroesAndAnyArrival() {
         var output = _log + Run("wait 3");
         Assert.Contains("hero 1 created", output);
         Assert.Contains("hero 2 created", output);
@@ -47,7 +47,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job03_PicksHeroesWithThePointer() {
+    public void PicksHeroesWithThePointer() {
         Run("wait 3");
         Assert.Contains("hero picked: True", Run($"select {AtA}"));
         Assert.Contains("hero 1 selected again", Run($"select {AtA}"));
@@ -66,7 +66,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job03_SelectionIsRefusedByABlockOrAFalseRequirement() {
+    public void SelectionIsRefusedByABlockOrAFalseRequirement() {
         Run("wait 3", $"anim 1 {Demo.FightingParam} on", "wait 0.1");
         Assert.Contains("hero picked: False", Run($"select {AtA}"));
         var requirement = new BoolReference();
@@ -78,7 +78,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job04_PicksASlotWithThePointer() {
+    public void PicksASlotWithThePointer() {
         var output = Run($"send {AtC}");
         Assert.Contains("slot C picked\n", output);
         Assert.Contains("slot C picked (UnityEvent)", output);
@@ -88,7 +88,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job05_SendsTheSelectedHeroToAFreeSlot() {
+    public void SendsTheSelectedHeroToAFreeSlot() {
         Run("wait 3", $"select {AtA}", $"send {AtC}");
         Assert.Same(Hero(1), Slot('C').Hero);
         Assert.True(Slot('A').IsAvailable());
@@ -98,7 +98,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job06_SwapsTwoHeroes() {
+    public void SwapsTwoHeroes() {
         Run("wait 3", $"select {AtA}", $"send {AtB}");
         Assert.Same(Hero(1), Slot('B').Hero);
         Assert.Same(Hero(2), Slot('A').Hero);
@@ -109,7 +109,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job07_MovementRules() {
+    public void MovementRules() {
         Run("wait 3", $"select {AtA}");
         Assert.Contains("hero 1 started moving to slot C", Run($"send {AtC}"));
         Run("wait 0.5");
@@ -123,14 +123,14 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job07_AFightingHeroCannotMove() {
+    public void AFightingHeroCannotMove() {
         Run("wait 3", $"select {AtA}", $"anim 1 {Demo.FightingParam} on", "wait 0.1");
         Assert.Contains("or swapped: False", Run($"send {AtC}"));
         Assert.True(Slot('C').IsAvailable());
     }
 
     [Fact]
-    public void Job08_SlotRules() {
+    public void SlotRules() {
         Assert.Contains("free slots: \n", Run("wait 3", "lock C"));
         Assert.False(Slot('B').Link(Hero(1)));
         Assert.False(Slot('C').Link(Hero(1)));
@@ -143,7 +143,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job09_FightingStateFromTheAnimator() {
+    public void FightingStateFromTheAnimator() {
         var output = Run("wait 3", $"anim 2 {Demo.FightingParam} on", "wait 0.5");
         Assert.Equal(1, Count(output, "hero 2 fight started"));
         Run($"anim 2 {Demo.FightingParam} off", "wait 0.1");
@@ -156,12 +156,12 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job10_RelaysOutOfBounds() {
+    public void RelaysOutOfBounds() {
         Assert.Contains("hero 2 out of bounds", Run("wait 0.1", "out 2"));
     }
 
     [Fact]
-    public void Job11_SlotMarkerShowsOnlyOnAFreeSlot() {
+    public void SlotMarkerShowsOnlyOnAFreeSlot() {
         Run("wait 3", $"select {AtA}", "wait 0.3");
         Assert.False(_demo.Markers[0].IsVisible);
         var sprite = _demo.Markers[2].transform.GetComponentInChildren<SpriteRenderer>(true);
@@ -182,7 +182,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job12_PickedSlotSelectionView() {
+    public void PickedSlotSelectionView() {
         Run($"send {AtC}", "wait 1");
         var sprite = Slot('C').GetComponent<SpriteRenderer>();
         Assert.Equal(new Color(1, 0.8f, 0.2f), sprite.color);
@@ -190,7 +190,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job13_UnparentsAnObjectInPlace() {
+    public void UnparentsAnObjectInPlace() {
         Assert.Contains("unparented object's parent: none", Run("wait 0.1"));
         Assert.Equal(6, _demo.Unparented.position.x, 3);
     }
